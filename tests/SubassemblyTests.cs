@@ -56,6 +56,8 @@ public class SubassemblyTests : IDisposable
         Assert.Equal("Draw" + Line, Run("Draw").Output.TrimEnd());
         File.SetLastWriteTime(Template, File.GetLastWriteTime(ProxyDll).AddMinutes(1));
         Assert.EndsWith(" changed", Run("Draw").Output.TrimEnd());
+        File.Delete(Template);
+        Assert.EndsWith(" changed", Run("Draw").Output.TrimEnd());
     }
 
     [Fact]

@@ -39,10 +39,6 @@ namespace Subassembly
                     rebuild = true;
                 }
             }
-            else
-            {
-                return;
-            }
 
             if (rebuild)
             {
