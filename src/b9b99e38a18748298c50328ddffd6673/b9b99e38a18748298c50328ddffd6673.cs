@@ -19,11 +19,11 @@ namespace Subassembly
         {
             // Check whether the proxy dll is out of date; if yes, generate one new proxy dll.
             // Load the proxy dll.
-            string exeFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            string proxyDllFile = Path.Combine(exeFolder, "b9b99e38a18748298c50328ddffd6673_Proxy.dll");
+            string assemblyFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+            string proxyDllFile = Path.Combine(assemblyFolder, "b9b99e38a18748298c50328ddffd6673_Proxy.dll");
 
-            string proxyDllTemplatePath = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
-            string proxyDllTemplate = Path.Combine(proxyDllTemplatePath, "ProxyDllTemplate.tpl");
+            string proxyDllTemplateFolder = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
+            string proxyDllTemplate = Path.Combine(proxyDllTemplateFolder, "ProxyDllTemplate.tpl");
 
             bool rebuild = false;
             if (!File.Exists(proxyDllFile))
@@ -68,13 +68,13 @@ namespace Subassembly
             try
             {
                 Assembly dllAssembly = Assembly.LoadFrom(dllFile);
-                Type exeType = dllAssembly.GetType("Autodesk.SubassemblyComposer.CivilRuntime.RStO12_Tafel_1_Zeile_5_V2020", true);
+                Type proxyType = dllAssembly.GetType("Autodesk.SubassemblyComposer.CivilRuntime.RStO12_Tafel_1_Zeile_5_V2020", true);
 
-                _DrawMethod = exeType.GetMethod("Draw");
-                _GetLogicalNamesMethod = exeType.GetMethod("GetLogicalNames");
-                _GetInputParametersMethod = exeType.GetMethod("GetInputParameters");
-                _GetOutputParametersMethod = exeType.GetMethod("GetOutputParameters");
-                _subassemblyProxy = Activator.CreateInstance(exeType);
+                _DrawMethod = proxyType.GetMethod("Draw");
+                _GetLogicalNamesMethod = proxyType.GetMethod("GetLogicalNames");
+                _GetInputParametersMethod = proxyType.GetMethod("GetInputParameters");
+                _GetOutputParametersMethod = proxyType.GetMethod("GetOutputParameters");
+                _subassemblyProxy = Activator.CreateInstance(proxyType);
             }
             catch (Exception)
             {
