@@ -47,11 +47,7 @@ namespace Subassembly
                 sourceCodes = sourceCodes.Replace("%XamlFileName_Proxy%", "b9b99e38a18748298c50328ddffd6673");
                 sourceCodes = sourceCodes.Replace("%Version_Proxy%", "13.0.613.0");
 
-                string winform = "System.Windows.Forms.dll";
-                string cSharpCodeProvider = "Microsoft.CSharp.dll";
-                string system = "System.dll";
-
-                string[] assembliesReferenced = { winform, cSharpCodeProvider, system };
+                string[] assembliesReferenced = { "System.Windows.Forms.dll", "Microsoft.CSharp.dll", "System.dll" };
 
                 if (File.Exists(proxyDllFile))
                 {
